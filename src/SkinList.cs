@@ -13,6 +13,7 @@ public class SkinList : MonoBehaviour
     void Start()
     {
         _started = true;
+        Init();
     }
 
     List<SkinSlot> slotList = new List<SkinSlot>();
@@ -72,11 +73,13 @@ public class SkinList : MonoBehaviour
             rect.anchoredPosition3D = new Vector3(rect.anchoredPosition3D.x, rect.anchoredPosition3D.y, 0);
             slot.skin = skin;
             slotList.Add(slot);
+            slot.Refresh();
         }
     }
 
     void OnEnable()
     {
+        if (_started) Init();
     }
 
     // Update is called once per frame

@@ -26,6 +26,7 @@ public class SkinSlot : MonoBehaviour
         if (skin.unlocked || GameManager.instance.UnlockSkins)
         {
             InventoryManager.instance.UseSkin(skin.id);
+            transform.parent.GetComponent<SkinList>().List.ForEach(s => s.Refresh());
         }
     }
 
