@@ -112,7 +112,7 @@ public class Achievement : MonoBehaviour {
     public virtual string GetDescription()
     {
         // Formats the objective with a space group separator, e.g. 12000 becomes "12 000".
-        string final = description.Replace("{X}", objective.ToString("# ###"));
+        string final = description.Replace("{X}", objective.ToString("# ###").Trim());
         return final;
     }
 

@@ -5,7 +5,7 @@ namespace CnControls
 {
     public static class CnInputManager
     {
-        private static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
+        internal static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
 
         /// <summary>The axis value (0 until the host sets it).</summary>
         public static float GetAxis(string name)

@@ -32,10 +32,7 @@ namespace UnityEngine
         /// <summary>Every logged error or exception (message + first stack line).</summary>
         public static List<string> Errors = new List<string>();
 
-        /// <summary>When true, Debug output is echoed to stderr.</summary>
-        public static bool Verbose;
-
-        /// <summary>Drops every object without callbacks and clears time, queues, tweens, errors and (unless keepPrefs) PlayerPrefs.</summary>
+        /// <summary>Drops every object without callbacks and clears time, queues, tweens, joystick, errors and (unless keepPrefs) PlayerPrefs.</summary>
         public static void Reset(string dataPath, bool keepPrefs = false)
         {
             foreach (GameObject go in objects) go.destroyed = true;
@@ -55,6 +52,7 @@ namespace UnityEngine
             Application.persistentDataPath = dataPath;
             PlayerPrefs.Load(!keepPrefs);
             DG.Tweening.DOTween.Clear();
+            CnControls.CnInputManager.Axes.Clear();
             Errors.Clear();
         }
 
@@ -330,29 +328,23 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
     }
 
-    /// <summary>Logging: errors and exceptions go to Host.Errors; nothing is printed unless Host.Verbose.</summary>
+    /// <summary>Logging: errors and exceptions go to Host.Errors; nothing is printed.</summary>
     public static class Debug
     {
-        public static void Log(object message) => Echo("log", message);
-        public static void LogWarning(object message) => Echo("warning", message);
+        public static void Log(object message)
+        {
+        }
 
         public static void LogError(object message)
         {
             var frame = new System.Diagnostics.StackTrace(1, false).GetFrame(0)?.GetMethod();
             Host.Errors.Add($"{message} | at {frame?.DeclaringType?.Name}.{frame?.Name}");
-            Echo("error", message);
         }
 
         public static void LogException(Exception exception)
         {
             string first = exception.StackTrace?.Split('\n')[0].Trim() ?? "";
             Host.Errors.Add($"{exception.GetType().Name}: {exception.Message} | {first}");
-            Echo("exception", exception);
-        }
-
-        static void Echo(string kind, object message)
-        {
-            if (Host.Verbose) Console.Error.WriteLine($"[{kind}] {message}");
         }
     }
 }
