@@ -152,13 +152,17 @@ public class Commands
 
     /// <summary>
     /// Prints what the active screens show: each active text with its object's name, the fill of each
-    /// active bar, the active icons and the models turning on display.
+    /// active bar, the active icons, the wardrobe's slots and the models turning on display.
     /// </summary>
     private void PrintScreen()
     {
         foreach (GameObject root in Host.Roots())
         {
-            Print(root.transform);
+            // The world (players' names and bars) is seen only through the game camera.
+            if (root.GetComponent<Canvas>() || root.GetComponent<Camera>() || Camera.main)
+            {
+                Print(root.transform);
+            }
         }
     }
 
@@ -188,6 +192,15 @@ public class Commands
         else if (image && image.sprite && go.name.Contains("Icon"))
         {
             _out.WriteLine("  " + go.name + ": " + image.sprite.name);
+        }
+        else if (image && image.sprite)
+        {
+            _out.WriteLine("  " + go.name + ": picture " + image.sprite.texture.width + "x" + image.sprite.texture.height);
+        }
+        SkinSlot slot = go.GetComponent<SkinSlot>();
+        if (slot)
+        {
+            _out.WriteLine("  " + go.name + ": " + slot.skin.id + (slot.Tick.activeSelf ? " (ticked)" : ""));
         }
         if (go.GetComponent<Rotate>())
         {

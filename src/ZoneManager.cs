@@ -147,11 +147,11 @@ public class ZoneManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A copy of the list; the hidden local player awaiting a revive is in it.
+    /// The players in play; the hidden local player awaiting a revive is left out (GetPlayerByID finds it).
     /// </summary>
     public List<Player> GetPlayers()
     {
-        return new List<Player>(_players);
+        return _players.FindAll(p => p && p.gameObject.activeSelf);
     }
 
     public Player GetPlayerByID(int id)

@@ -119,6 +119,9 @@ public class GameplayTests
         c.Run("wait 1.2");
         UIManager.EditorReferences ui = UIManager.Instance.references;
         Assert.True(ui.RVPanel.activeSelf);
+        // Hidden while the offer waits: out of play (rivals' claims cannot kill it again), still found by its ID.
+        Assert.DoesNotContain(me, ZoneManager.instance.GetPlayers());
+        Assert.Same(me, ZoneManager.instance.GetPlayerByID(1));
         c.Run("call RVPanel.Accept");
         c.Run("wait 0.5");
         Assert.True(me.gameObject.activeSelf && me.PlayerZone.IsPointInside(me.transform.position));
