@@ -304,6 +304,8 @@ public static class Scene
         MeshRenderer renderer = go.AddComponent<MeshRenderer>();
         renderer.material.color = color;
         skin.Renderers.Add(renderer);
+        skin.TrailMaterial = new Material(renderer.material);
+        skin.ZoneMaterial = new Material(renderer.material);
         skin.TrailColor = color;
         skin.ZoneColor = color;
         skin.ZoneShadowColor = color * 0.7f;
