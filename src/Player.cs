@@ -777,10 +777,12 @@ public class Player : MonoBehaviour {
 		}
 		UIManager.Instance.UpdateRanking();
 
-		// Reaching 100% copies the final zone for the end screen and shows game over 2 s later.
+		// Reaching 100% ends the round, copies the final zone for the end screen and shows game over 2 s later.
 		if (_zonePercent >= 100)
 		{
 			UIManager.Instance.references.VictoryFX.SetActive(true);
+			CheckBestScore();
+			GameManager.instance.OnGameOver(Mathf.RoundToInt(_zonePercent * 100), _killCount);
 			UIManager.Instance.SetGameOverScore(_zonePercent, _killCount);
 			_victory = true;
 			CopyZone();

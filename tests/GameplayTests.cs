@@ -160,11 +160,19 @@ public class GameplayTests
         Assert.True(ui.VictoryFX.activeSelf);
         c.Run("wait 2");
         Assert.True(ui.GameOver.activeSelf && !ui.GameOverScoreBarContent.activeSelf);
-        Assert.True(P(0).ZonePercent > 100);
-        Assert.Contains("GameOverScoreText: " + P(0).ZonePercent.ToString("F2") + "%", TestGame.Screen(c));
+        float percent = P(0).ZonePercent;
+        Assert.True(percent > 100);
+        string score = percent.ToString("F2") + "%";
+        string screen = TestGame.Screen(c);
+        Assert.Contains("GameOverScoreText: " + score, screen);
+        Assert.Contains("GameOverBestScoreText: " + score, screen);
         c.Run("wait 5");
         Assert.True(ui.Home.activeSelf && !ui.VictoryFX.activeSelf);
         Assert.True(GameManager.instance.BestScore > 100);
+        // The win ended the round and kept Map 1's best, which unlocks Map 2.
+        Assert.False(GameManager.instance.IsStarted);
+        Assert.Equal(percent, LevelManager.Instance.GetBestForLevel(0), 2);
+        Assert.True(ui.MapUnlockPanel.activeSelf);
         Assert.Empty(Host.Errors);
     }
 
