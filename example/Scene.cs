@@ -268,8 +268,7 @@ public static class Scene
         inventory.Unlocker = go.AddComponent<ExampleUnlocker>();
         inventory.UseDefaultSkinUnlockHandler = true;
         inventory.UseDefaultSkinHelpHandler = true;
-        inventory.SkinUnlockStartPosition = new Vector3(0, -1500, 0);
-        inventory.SkinUnlockEndPosition = Vector3.zero;
+        inventory.SkinUnlockStartPosition = Vector3.zero;
         inventory.NotificationStartPosition = new Vector3(0, 300, 0);
         inventory.NotificationEndPosition = new Vector3(0, -100, 0);
         inventory.SkinHelpStartPosition = new Vector3(0, -1500, 0);

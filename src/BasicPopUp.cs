@@ -23,8 +23,8 @@ public class BasicPopUp : MonoBehaviour {
     {
         VoodooSauce.HideCrossPromo();
         _skin3D = Instantiate(skin.skinGo, UIManager.Instance.references.CameraSkinContainer.transform);
-        // Each call adds another Close listener, so repeated Set calls make one click run Close
-        // several times.
+        // The Close listener is taken off before it is added, so one click runs Close once.
+        closeButton.onClick.RemoveListener(Close);
         closeButton.onClick.AddListener(Close);
         var rotate = _skin3D.AddComponent<Rotate>();
         rotate.speed = 50;

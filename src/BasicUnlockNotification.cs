@@ -10,12 +10,12 @@ public class BasicUnlockNotification : MonoBehaviour {
     public Text Description;
 
     /// <summary>
-    /// Fails when no achievement unlocks this skin, because GetAchievementForSkin then returns
-    /// null.
+    /// A skin that no achievement unlocks shows no description.
     /// </summary>
     public void Set(SkinParameter.Skin skin)
     {
         IconRenderer.sprite = skin.icon;
-        Description.text = AchievementManager.instance.GetAchievementForSkin(skin.id).GetDescription();
+        Achievement achievement = AchievementManager.instance.GetAchievementForSkin(skin.id);
+        Description.text = achievement != null ? achievement.GetDescription() : string.Empty;
     }
 }

@@ -220,11 +220,16 @@ public class MenuTests
         Commands c = TestGame.Start();
         c.Run("call InventoryManager.UnlockSkin STAR");
         c.Run("call InventoryManager.UnlockSkin GEM");
+        c.Run("call InventoryManager.UnlockSkin BALL");
         Assert.DoesNotContain("GEM model", Shows(c, "STAR model(Clone): turning"));
-        c.Run("call BasicPopUp.Close");
+        Assert.Equal(Vector2.zero, Inventory.SkinUnlockPopUp.GetComponent<RectTransform>().anchoredPosition);
+        Inventory.SkinUnlockPopUp.closeButton.onClick.Invoke();
         c.Run("wait 0.1");
         Assert.DoesNotContain("STAR model", Shows(c, "SkinUnlockPopUpTitle", "GEM model(Clone): turning"));
-        c.Run("call BasicPopUp.Close");
+        Inventory.SkinUnlockPopUp.closeButton.onClick.Invoke();
+        c.Run("wait 0.1");
+        Assert.DoesNotContain("GEM model", Shows(c, "SkinUnlockPopUpTitle", "BALL model(Clone): turning"));
+        Inventory.SkinUnlockPopUp.closeButton.onClick.Invoke();
         Assert.False(Inventory.SkinUnlockPopUp.gameObject.activeSelf);
     }
 
@@ -235,8 +240,11 @@ public class MenuTests
         c.Run("set ZoneManager.IANumber 0");
         c.Run("call GameManager.Play");
         c.Run("call InventoryManager.UnlockSkin STAR");
+        c.Run("call InventoryManager.UnlockSkin GEM"); // no achievement unlocks it
         c.Run("call InventoryManager.UnlockSkin BALL");
         Assert.DoesNotContain("SkinUnlockPopUpTitle", Shows(c, "NotificationIcon: STAR icon", "NotificationText: Kill the king"));
+        c.Run("wait 2.7");
+        Assert.DoesNotContain("Kill the king", Shows(c, "NotificationIcon: GEM icon"));
         c.Run("wait 2.7");
         Shows(c, "NotificationIcon: BALL icon", "NotificationText: Trigger the example");
 
@@ -245,7 +253,7 @@ public class MenuTests
         Shows(c, "SkinUnlockPopUpTitle", "STAR model(Clone): turning");
         c.Run("call BasicPopUp.Close");
         c.Run("wait 0.1");
-        Shows(c, "SkinUnlockPopUpTitle", "BALL model(Clone): turning");
+        Shows(c, "SkinUnlockPopUpTitle", "GEM model(Clone): turning");
         Assert.Empty(Host.Errors);
     }
 
