@@ -2,6 +2,7 @@ using Pathfinding;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using CnControls;
 using DG.Tweening;
 using TMPro;
@@ -885,13 +886,16 @@ public class Player : MonoBehaviour {
 			_trailColliders.Remove(rejectedTrailCollider);
 		}
 
-		_points.Clear();
+		// The exit point stays first, and the cutting path becomes the kept path, so a later
+		// return still cuts rivals with the whole path before the crossing.
+		_points = _points.Take(1).ToList();
 		_cuttingPoints.Clear();
 
 		foreach (var point in preservedTrailPos)
 		{
 			_points.Add(point);
 		}
+		_cuttingPoints.AddRange(_points);
 
 		_lineRenderer.positionCount = preservedTrailPos.Count;
 		_lineRenderer.SetPositions(preservedTrailPos.ToArray());

@@ -258,8 +258,8 @@ public class Zone : MonoBehaviour
     /// </summary>
     public int GenerateZoneMesh(Vector2[] vertices2DShort, Vector2[] vertices2DLong) {
         // Removes the old MeshCollider so it can be rebuilt from the new mesh later in this
-        // method.
-        if (_collider) {
+        // method; an empty short list returns early below, so the collider is kept.
+        if (_collider && vertices2DShort.Length > 0) {
             Destroy(_collider);
         }
         var vertices2DShorts = new List<Vector2>();
@@ -745,6 +745,7 @@ public class Zone : MonoBehaviour
             CreatedMesh.mesh.RecalculateBounds();
             CreatedMesh.mesh.RecalculateTangents();
             MaskMesh.gameObject.SetActive(false);
+            CancelInvoke("EndCreatedAnim");
             Invoke("EndCreatedAnim", .5f);
         }
     }
@@ -937,12 +938,12 @@ public class Zone : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses the player's live position only when their zone reports no exit; otherwise it tests the
-    /// recorded exit vertex.
+    /// Uses the player's live position only when it has no zone yet or its zone reports no exit;
+    /// otherwise it tests the recorded exit vertex.
     /// </summary>
     private bool IsUserOverwhelmByCutter(Player p, List<Vector2> concurrentZone)
     {
-        if (p.PlayerZone != null && p.PlayerZone.GetExitPosition() == Vector2.zero)
+        if (p.PlayerZone == null || p.PlayerZone.GetExitPosition() == Vector2.zero)
         {
             return (p == null ? false : MeshUtils.IsPointInside(p.transform.position, concurrentZone));
         }
@@ -1088,7 +1089,8 @@ public class Zone : MonoBehaviour
             if (i >= minMax && i <= maxMin)
             {
                 firstCuttedSegment.Add(points[i]);
-            }else if (i >= maxMin || i <= minMax)
+            }
+            if (i >= maxMin || i <= minMax)
             {
                 secondCuttedSegment.Add(points[i]);
             }   
@@ -1158,7 +1160,8 @@ public class Zone : MonoBehaviour
 
             if (_playerExitPosition == Vector3.zero)
             {
-                exitPosition = ZoneManager.instance.GetPlayerByID(OwnerID).transform.position;
+                Player owner = ZoneManager.instance.GetPlayerByID(OwnerID);
+                exitPosition = owner != null ? owner.transform.position : Vector3.zero;
             }
             else
             {
@@ -1341,13 +1344,8 @@ public class Zone : MonoBehaviour
 
                 if (pointsToKeep.Count <= 0)
                 {
-                    // Only for OwnerID 1 does an empty choice put back the pre-cut outline. For
-                    // other owners the vertices removed above stay removed, and the mesh is not
-                    // rebuilt.
-                    if (OwnerID == 1)
-                    {
-                        zonePoints = currentZonePoints;    
-                    }
+                    // An empty choice puts back the pre-cut outline, which is still the mesh's.
+                    zonePoints = currentZonePoints;    
                     return;
                 }
 

@@ -60,11 +60,12 @@ public class GameplayTests
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void ALoopOverRivalsCutsOneAndKillsTheOneItEncloses(bool newCutAlgo)
+    [InlineData(false, false)]
+    [InlineData(true, false)]
+    [InlineData(true, true)]
+    public void ALoopOverRivalsCutsOneAndKillsTheOneItEncloses(bool newCutAlgo, bool antiSuicide)
     {
-        Commands c = Round(2, "set GameManager.IASpeed 0", "set GameManager.EnableNewCutAlgo " + newCutAlgo);
+        Commands c = Round(2, "set GameManager.IASpeed 0", "set GameManager.EnableNewCutAlgo " + newCutAlgo, "set GameManager.EnableAntiSuicide " + antiSuicide);
         Player me = P(0), rival = P(1), enclosed = P(2);
         // The loop (x -13..9, y 2..15) crosses the rival's bottom and goes round the small zone.
         Place(me, -20, 0);
@@ -73,7 +74,9 @@ public class GameplayTests
         c.Run("wait 1.5");
         float area = rival.PlayerZone.GetMeshArea();
 
-        Loop(c, 0);
+        // With anti-suicide, a small loop across its own trail on the way back down: the trail is
+        // cut back there, and the cut still takes the whole path before the crossing.
+        Loop(c, 0, antiSuicide ? new[] { "wait 0.3", "stick 1 0", "wait 0.25", "stick 0 1", "wait 0.25", "stick -1 0", "wait 0.4", "stick 0 -1", "wait 1" } : new string[0]);
         Assert.InRange(area - rival.PlayerZone.GetMeshArea(), 25, 40);
         Assert.Equal(rival.PlayerZone.GetMeshArea() / ArenaArea * 100, rival.ZonePercent, 3);
         Assert.True(me.ZonePercent > 7);
@@ -312,10 +315,18 @@ public class GameplayTests
         // The claim's box x 10..16, y -3..3 overlaps the rival (x from 12) by about 23.1.
         List<Vector2> trail = Path(V(10, -3), V(16, -3), V(16, 3), V(10, 3));
         mine.SetPlayerExitPosition(trail[0]);
+        ZoneManager.instance.SpawnPlayer(true); // an IA coming in this frame: no zone yet
         mine.DrawZone(trail);
         rival.CutZone(mine, trail);
         Assert.InRange(area - rival.GetMeshArea(), 21.5f, 24.5f);
         Assert.Equal(rival.GetMeshArea() / ArenaArea * 100, P(1).ZonePercent, 3);
+
+        // A claim right across the rival, round its player: the rival's outline stays that of its mesh.
+        trail = Path(V(15, -2), V(34, -2), V(34, 2), V(15, 2));
+        mine.SetPlayerExitPosition(trail[0]);
+        mine.DrawZone(trail);
+        rival.CutZone(mine, trail);
+        Assert.Equal(MathUtils.GetPolygonSurface(rival.GetPoints()), rival.GetMeshArea(), 1);
         Assert.Empty(Host.Errors);
     }
 
@@ -364,11 +375,13 @@ public class GameplayTests
     }
 
     /// <summary>
-    /// Out of the zone to the right (from the given step on), up, left and back down into it.
+    /// Out of the zone to the right (from the given step on), up, left and back down into it, or by
+    /// the given way back down.
     /// </summary>
-    private static void Loop(Commands c, int from)
+    private static void Loop(Commands c, int from, params string[] wayBack)
     {
-        foreach (string step in new[] { "stick 1 0", "wait 1.4", "stick 0 1", "wait 0.8", "stick -1 0", "wait 1.4", "stick 0 -1", "wait 0.8" }.Skip(2 * from))
+        string[] back = wayBack.Length > 0 ? wayBack : new[] { "wait 0.8" };
+        foreach (string step in new[] { "stick 1 0", "wait 1.4", "stick 0 1", "wait 0.8", "stick -1 0", "wait 1.4", "stick 0 -1" }.Concat(back).Skip(2 * from))
         {
             c.Run(step);
         }
