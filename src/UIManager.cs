@@ -391,7 +391,7 @@ public class UIManager : MonoBehaviour
         references.Pokedex.SetActive(true);
         for (int i = 0; i < references.PokedexContent.childCount; i++)
         {
-            Destroy(references.PokedexContent.GetChild(i).gameObject);
+            DestroyPokedexSlot(references.PokedexContent.GetChild(i).gameObject);
         }
 
         var reverseList = new List<string>(_screenItems.ScreenshotPaths);
@@ -423,12 +423,26 @@ public class UIManager : MonoBehaviour
         return null;
     }
 
+    /// <summary>
+    /// Destroys a collection slot with the sprite and texture that LoadSprite made for its picture.
+    /// </summary>
+    private void DestroyPokedexSlot(GameObject slot)
+    {
+        Sprite sprite = slot.transform.GetChild(0).GetComponent<Image>().sprite;
+        if (sprite)
+        {
+            Destroy(sprite.texture);
+            Destroy(sprite);
+        }
+        Destroy(slot);
+    }
+
     public void HidePokedex()
     {
         references.Pokedex.SetActive(false);
         for (int i = 0; i < references.PokedexContent.childCount; i++)
         {
-            Destroy(references.PokedexContent.GetChild(i).gameObject);
+            DestroyPokedexSlot(references.PokedexContent.GetChild(i).gameObject);
         }
     }
 
@@ -747,12 +761,13 @@ public class UIManager : MonoBehaviour
         RenderTexture.active = null;
         Destroy(rt);
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
         
         string path = ScreenShotName(cropWidth, cropHeight);
         System.IO.File.WriteAllBytes(path, bytes);
         Debug.Log(string.Format("Took screenshot to: {0}", path));
 
-        string shortPath = ScreenShotShortName(cropWidth, cropHeight);
+        string shortPath = path.Substring(Application.persistentDataPath.Length);
         _screenItems.ScreenshotPaths.Add(shortPath);
 
         if (_screenItems.ScreenshotPaths.Count > MaxScreenshotNumber)
@@ -760,8 +775,8 @@ public class UIManager : MonoBehaviour
             if (!string.IsNullOrEmpty(Application.persistentDataPath+ _screenItems.ScreenshotPaths[0]) && System.IO.File.Exists(Application.persistentDataPath + _screenItems.ScreenshotPaths[0]))
             {
                 System.IO.File.Delete(Application.persistentDataPath + _screenItems.ScreenshotPaths[0]);
-                _screenItems.ScreenshotPaths.RemoveAt(0);
             }
+            _screenItems.ScreenshotPaths.RemoveAt(0);
         }
 
         PlayerPrefs.SetString("screenshotPaths", JsonUtility.ToJson(_screenItems));

@@ -373,9 +373,14 @@ public class MenuTests
             c.Run("wait 5");
         }
         c.Run("call UIManager.ShowPokedex");
-        Assert.Equal(new[] { 300, 400 }, Ui.PokedexContent.Cast<Transform>()
-            .Select(t => t.GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite.texture.width));
+        Texture2D[] pictures = Ui.PokedexContent.Cast<Transform>()
+            .Select(t => t.GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite.texture).ToArray();
+        Assert.Equal(new[] { 300, 400 }, pictures.Select(t => t.width));
         Assert.Equal(2, Directory.GetFiles(folder).Length);
+        // Closing the collection frees its pictures.
+        c.Run("call UIManager.HidePokedex");
+        c.Run("wait 0.04");
+        Assert.All(pictures, picture => Assert.False(picture));
         Assert.Empty(Host.Errors);
     }
 
