@@ -24,12 +24,12 @@ public class Zone : MonoBehaviour
         public List<Vector2> EndPoints;
         public int StartIndex;
         public int EndIndex;
-        public ZoneCollisionInfo(List<Vector2> points, List<Vector2> startPoints, int starIndex, List<Vector2> endPoints, int endIndex)
+        public ZoneCollisionInfo(List<Vector2> points, List<Vector2> startPoints, int startIndex, List<Vector2> endPoints, int endIndex)
         {
             Points = points;
             StartPoints = startPoints;
             EndPoints = endPoints;
-            StartIndex = starIndex;
+            StartIndex = startIndex;
             EndIndex = endIndex;
         }
     }
@@ -300,7 +300,6 @@ public class Zone : MonoBehaviour
 
             if (vertices2DShorts.Count > 0)
             {
-                zonePoints = new List<Vector2>();
                 zonePoints = vertices2DShorts;
 
                 Triangulator tr = new Triangulator(vertices2DShort);
@@ -327,8 +326,6 @@ public class Zone : MonoBehaviour
             // This branch tests the short list, not the long one. So an empty short list returns 2
             // even when the long outline is larger.
             if (vertices2DShorts.Count > 0) {
-                zonePoints = new List<Vector2>();
-
                 zonePoints = vertices2DLongs;
                 Triangulator tr = new Triangulator(vertices2DLong);
                 int[] indices = tr.Triangulate();
@@ -638,53 +635,53 @@ public class Zone : MonoBehaviour
 
         // The return value says which candidate was kept, so the matching removed arc can drive
         // the capture animation.
-        int i1 = GenerateZoneMesh(listNewPoints, listNewPoints2);
+        int keptCandidate = GenerateZoneMesh(listNewPoints, listNewPoints2);
         _switched = false;
         _currentCase = 0; 
      
         _switchedCase = 0;
         
         _playerExitPosition = Vector3.zero;
-        List<Vector2> tmpP;         
+        List<Vector2> capturedPoints;         
 
-        if (i1 == 1) {
-            tmpP = tempPoints;
+        if (keptCandidate == 1) {
+            capturedPoints = tempPoints;
         } else  {
-            tmpP = tempPoints2;
+            capturedPoints = tempPoints2;
         }
         float distA = 0;
         float distB = 0;
               
         // Orients the removed arc so its first point is far from the trail start. After the trail
         // is appended, the two form one continuous loop.
-        if (tmpP.Count > 0) {
-            distA = Vector2.Distance(tmpP[0], _points[0]);
-            distB = Vector2.Distance(tmpP[0], _points[_points.Count - 1]);
+        if (capturedPoints.Count > 0) {
+            distA = Vector2.Distance(capturedPoints[0], _points[0]);
+            distB = Vector2.Distance(capturedPoints[0], _points[_points.Count - 1]);
             if (distA < distB)
             {
-                tmpP.Reverse();
+                capturedPoints.Reverse();
             }
-            tmpP.AddRange(_points);
+            capturedPoints.AddRange(_points);
         }
         
-        Vector2[] finalTmp = new Vector2[tmpP.Count];
+        Vector2[] capturedShape = new Vector2[capturedPoints.Count];
 
-        for (int j = 0; j < tmpP.Count; j++) {
-            finalTmp[j] = tmpP[j];
+        for (int j = 0; j < capturedPoints.Count; j++) {
+            capturedShape[j] = capturedPoints[j];
         }
 
-        if (finalTmp.Length > 0) {
-            CreatedAnim(finalTmp);
+        if (capturedShape.Length > 0) {
+            CreatedAnim(capturedShape);
         }
         
         if (GameManager.instance.EnableNewCutAlgo)
         {
-            var currentePlayers = ZoneManager.instance.GetPlayers();
-            foreach (var player in currentePlayers)
+            var currentPlayers = ZoneManager.instance.GetPlayers();
+            foreach (var player in currentPlayers)
             {
                 // Any rival standing inside the newly captured area, judged by their exit point or
                 // their position, is killed.
-                if (player != null && player.OwnerID != OwnerID && IsUserOverwhelmByCutter(player, finalTmp.ToList()))
+                if (player != null && player.OwnerID != OwnerID && IsUserOverwhelmByCutter(player, capturedShape.ToList()))
                 {
                     player.Die(true);    
                 }        
@@ -1004,21 +1001,21 @@ public class Zone : MonoBehaviour
     private List<Vector2> GetZoneToKeep(List<List<Vector2>> segments, List<Vector2> cuttingPoints)
     {
         var intersectionA = cuttingPoints[0];
-        var mergeFM = MergeSegmentsForNewZone(cuttingPoints, segments[0], intersectionA);
-        var mergeFMEM = MergeSegmentsForNewZone(cuttingPoints, segments[1], intersectionA);
+        var mergedFirst = MergeSegmentsForNewZone(cuttingPoints, segments[0], intersectionA);
+        var mergedSecond = MergeSegmentsForNewZone(cuttingPoints, segments[1], intersectionA);
 
         if (_playerExitPosition == Vector3.zero)
         {
             var player = ZoneManager.instance.GetPlayerByID(OwnerID);
             if (player != null)
             {
-                if (MeshUtils.IsPointInsideSkipEdges(player.transform.position, mergeFM, false)) return mergeFM;
-                if (MeshUtils.IsPointInsideSkipEdges(player.transform.position, mergeFMEM, false)) return mergeFMEM;
+                if (MeshUtils.IsPointInsideSkipEdges(player.transform.position, mergedFirst, false)) return mergedFirst;
+                if (MeshUtils.IsPointInsideSkipEdges(player.transform.position, mergedSecond, false)) return mergedSecond;
                 
                 
                 var bestDist = float.PositiveInfinity;
                 var zoneIndex = 0;
-                foreach (var zonePoint in mergeFM)
+                foreach (var zonePoint in mergedFirst)
                 {
                     var dist = Vector2.Distance(player.transform.position, zonePoint);
                     if (dist < bestDist)
@@ -1027,7 +1024,7 @@ public class Zone : MonoBehaviour
                         zoneIndex = 1;
                     }
                 }
-                foreach (var zonePoint in mergeFMEM)
+                foreach (var zonePoint in mergedSecond)
                 {
                     var dist = Vector2.Distance(player.transform.position, zonePoint);
                     if (dist < bestDist)
@@ -1037,13 +1034,13 @@ public class Zone : MonoBehaviour
                     }
                 }
 
-                return zoneIndex == 1 ? mergeFM : mergeFMEM;
+                return zoneIndex == 1 ? mergedFirst : mergedSecond;
             }
         }
         else
         {
             var bestDist = float.PositiveInfinity;
-            foreach (var zonePoint in mergeFM)
+            foreach (var zonePoint in mergedFirst)
             {
                 var dist = Vector2.Distance(zonePoint, _playerExitPosition);
                 if (dist < bestDist)
@@ -1053,7 +1050,7 @@ public class Zone : MonoBehaviour
             }
             
             var bestDist2 = float.PositiveInfinity;
-            foreach (var zonePoint in mergeFMEM)
+            foreach (var zonePoint in mergedSecond)
             {
                 var dist = Vector2.Distance(zonePoint, _playerExitPosition);
                 if (dist < bestDist2)
@@ -1062,7 +1059,7 @@ public class Zone : MonoBehaviour
                 }
             }
 
-            return bestDist < bestDist2 ? mergeFM : mergeFMEM;
+            return bestDist < bestDist2 ? mergedFirst : mergedSecond;
         }
         return new List<Vector2>();
     }
@@ -1078,19 +1075,19 @@ public class Zone : MonoBehaviour
         var nearestAIndex = GetNearestIndex(points, pointA);
         var nearestBIndex = GetNearestIndex(points, pointB);
 
-        var minMax = Mathf.Min(nearestAIndex, nearestBIndex);
-        var maxMin = Mathf.Max(nearestAIndex, nearestBIndex);
+        var minIndex = Mathf.Min(nearestAIndex, nearestBIndex);
+        var maxIndex = Mathf.Max(nearestAIndex, nearestBIndex);
 
         List<Vector2> firstCuttedSegment = new List<Vector2>();
         List<Vector2> secondCuttedSegment = new List<Vector2>();
 
         for (int i = 0; i < points.Count; i++)
         {
-            if (i >= minMax && i <= maxMin)
+            if (i >= minIndex && i <= maxIndex)
             {
                 firstCuttedSegment.Add(points[i]);
             }
-            if (i >= maxMin || i <= minMax)
+            if (i >= maxIndex || i <= minIndex)
             {
                 secondCuttedSegment.Add(points[i]);
             }   
@@ -1383,10 +1380,10 @@ public class Zone : MonoBehaviour
                 SetIndexExit(_playerExitPosition);
             }
             
-            var playerID = ZoneManager.instance.GetPlayerByID(OwnerID);
-            if (playerID != null)
+            var ownerPlayer = ZoneManager.instance.GetPlayerByID(OwnerID);
+            if (ownerPlayer != null)
             {
-                playerID.SetPercent();
+                ownerPlayer.SetPercent();
             }
         }
     }
