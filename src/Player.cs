@@ -70,7 +70,7 @@ public class Player : MonoBehaviour {
 	private List<Zone> zoneList = new List<Zone>();
 	private Dictionary<Zone, List<Vector2>> zoneListIntersections = new Dictionary<Zone, List<Vector2>>();
 	private bool _inOtherZone;
-	private Zone _curentZone;
+	private Zone _currentZone;
 	private List<GameObject> _trailColliders = new List<GameObject>();
 	private List<GameObject> _trailMasks = new List<GameObject>();
 	private LineRenderer _lineRenderer;
@@ -410,8 +410,7 @@ public class Player : MonoBehaviour {
 
 		if (!IsIA)
 		{
-			Vector3 move = Vector3.zero;
-			move = new Vector3(CnInputManager.GetAxis("Horizontal"), CnInputManager.GetAxis("Vertical"),0).normalized;
+			Vector3 move = new Vector3(CnInputManager.GetAxis("Horizontal"), CnInputManager.GetAxis("Vertical"),0).normalized;
 			if(move.sqrMagnitude < 0.00001f)
 			{
 				move = _lastMovement;
@@ -711,7 +710,7 @@ public class Player : MonoBehaviour {
 			zoneList.Add(zone);
 		}
 
-		_curentZone = zone;
+		_currentZone = zone;
 		_inOtherZone = true;
 		zone.OnPlayerEnter(this);
 		InZoneFX(zone);
@@ -719,7 +718,7 @@ public class Player : MonoBehaviour {
 
 	void OnZoneExit(Zone zone)
 	{
-		if (zone == _curentZone)
+		if (zone == _currentZone)
 		{
 			_inOtherZone = false;
 		}
@@ -814,7 +813,6 @@ public class Player : MonoBehaviour {
 			if (zoneList[i] != null && !zoneList[i].IsDestroyed)
 			{
 				zoneList[i].CutZone(_zone, _cuttingPoints);
-				Player owner = ZoneManager.instance.GetPlayerByID(zoneList[i].OwnerID);
 			}
 		}
 
@@ -938,9 +936,6 @@ public class Player : MonoBehaviour {
 		{
 			col.SetActive(false);
 		}
-
-		Vector3[] pos = new Vector3[_lineRenderer.positionCount];
-		_lineRenderer.GetPositions(pos);
 
 		var posHit = new List<Vector3>();
 		var posSave = new List<Vector3>();
@@ -1393,9 +1388,9 @@ public class Player : MonoBehaviour {
 			
 			zAmount = _playerNameOrigOffset.z + (scale - 1) * 0.5f * -1f;
 			float yAmount = _playerNameOrigOffset.y + (scale - 1) * 0.5f;
-            FollowTarget ftargetName = _playerNameObject.GetComponent<FollowTarget>();
-			DOTween.To(()=> ftargetName.references.offset.z, x=> ftargetName.references.offset.z = x, zAmount, 0.3f);
-			DOTween.To(()=> ftargetName.references.offset.y, x=> ftargetName.references.offset.y = x, yAmount, 0.3f);
+            FollowTarget nameFollowTarget = _playerNameObject.GetComponent<FollowTarget>();
+			DOTween.To(()=> nameFollowTarget.references.offset.z, x=> nameFollowTarget.references.offset.z = x, zAmount, 0.3f);
+			DOTween.To(()=> nameFollowTarget.references.offset.y, x=> nameFollowTarget.references.offset.y = x, yAmount, 0.3f);
 
 			if (_currentProgressCanvas)
 			{
