@@ -112,8 +112,7 @@ public class Achievement : MonoBehaviour {
     public virtual string GetDescription()
     {
         // Formats the objective with a space group separator, e.g. 12000 becomes "12 000".
-        string final = description.Replace("{X}", objective.ToString("# ###").Trim());
-        return final;
+        return description.Replace("{X}", objective.ToString("# ###").Trim());
     }
 
     /// <summary>
@@ -147,9 +146,7 @@ public class Achievement : MonoBehaviour {
 
         // An objective of zero makes this division return infinity or NaN. The result is not
         // clamped.
-        float percent = (float)currentState / (float)objective;
-		
-        return percent;
+        return (float)currentState / objective;
     }
 
     /// <summary>

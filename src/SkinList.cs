@@ -45,19 +45,19 @@ public class SkinList : MonoBehaviour
         // List to create that will allow us to display unlocked skin first
         List<SkinParameter.Skin> finalList = new List<SkinParameter.Skin>();
         // first add unlocked skins
-        foreach (SkinParameter.Skin skin2 in playerSkinList)
+        foreach (SkinParameter.Skin skin in playerSkinList)
         {
-            finalList.Add(skin2);
+            finalList.Add(skin);
         }
 
         // Then add other skins
-        foreach (SkinParameter.Skin skin3 in skinList)
+        foreach (SkinParameter.Skin skin in skinList)
         {
             // Contains compares references, which holds because both lists contain the same Skin
             // copies.
-            if (!playerSkinList.Contains(skin3))
+            if (!playerSkinList.Contains(skin))
             {
-                finalList.Add(skin3);
+                finalList.Add(skin);
             }
         }
 

@@ -14,7 +14,7 @@ public class SkinUI : MonoBehaviour
     {
         skinProgressText.text = InventoryManager.instance.GetPlayerSkinList().Count + " / " + InventoryManager.instance.GetSkinList().Count;
         // An empty catalogue gives a 0/0 division and a NaN fill.
-        skinProgressBar.fillAmount = (float)InventoryManager.instance.GetPlayerSkinList().Count / (float)InventoryManager.instance.GetSkinList().Count;
+        skinProgressBar.fillAmount = (float)InventoryManager.instance.GetPlayerSkinList().Count / InventoryManager.instance.GetSkinList().Count;
     }
 
     // Update is called once per frame
@@ -26,6 +26,6 @@ public class SkinUI : MonoBehaviour
     {
         // Repeated on enable so the count refreshes each time the panel is reopened.
         skinProgressText.text = InventoryManager.instance.GetPlayerSkinList().Count + " / " + InventoryManager.instance.GetSkinList().Count;
-        skinProgressBar.fillAmount = (float)InventoryManager.instance.GetPlayerSkinList().Count / (float)InventoryManager.instance.GetSkinList().Count;
+        skinProgressBar.fillAmount = (float)InventoryManager.instance.GetPlayerSkinList().Count / InventoryManager.instance.GetSkinList().Count;
     }
 }

@@ -412,13 +412,12 @@ public class UIManager : MonoBehaviour
         if (string.IsNullOrEmpty(path))
             return null;
         
-        if (System.IO.File.Exists(@path))
+        if (System.IO.File.Exists(path))
         {
-            byte[] b = System.IO.File.ReadAllBytes(@path);
+            byte[] bytes = System.IO.File.ReadAllBytes(path);
             Texture2D source = new Texture2D(1, 1);
-            source.LoadImage(b);
-             Sprite o = Sprite.Create(source, new Rect(0.0f, 0.0f, (float)source.width, (float)source.height), new Vector2(0.5f, 0.5f));
-             return o;
+            source.LoadImage(bytes);
+            return Sprite.Create(source, new Rect(0.0f, 0.0f, source.width, source.height), new Vector2(0.5f, 0.5f));
         }
         return null;
     }
@@ -619,7 +618,7 @@ public class UIManager : MonoBehaviour
         else
         {
             float remainingFill = 1 - references.GameBestBarFill;
-            float barFill = Mathf.Max((score / GameManager.instance.BestScore), .35f) * remainingFill + references.GameBestBarFill; ;
+            float barFill = Mathf.Max((score / GameManager.instance.BestScore), .35f) * remainingFill + references.GameBestBarFill;
             references.GameBestBar.DOFillAmount(barFill, .2f);
             references.GameBestBarshadow.DOFillAmount(barFill, .2f);
             references.GameScoreText.GetComponent<RectTransform>().DOAnchorPosX((-650 * (1 - Mathf.Min(barFill, 1)) - 5), .2f);
@@ -662,8 +661,8 @@ public class UIManager : MonoBehaviour
 
             int scoreCoins = GameManager.instance.GetCoinsRewardFromScore(endScore);
             int killCoins = GameManager.instance.GetCoinsRewardFromKill(kill);
-            references.CoinsRewardScore.text = (scoreCoins).ToString();
-            references.CoinsRewardKill.text = (killCoins).ToString();
+            references.CoinsRewardScore.text = scoreCoins.ToString();
+            references.CoinsRewardKill.text = killCoins.ToString();
             references.CoinsRewardTotal.text = (scoreCoins + killCoins).ToString();
             int coinsToOffer = scoreCoins + killCoins;
             GameManager.instance.AddCoins(coinsToOffer);
@@ -674,7 +673,7 @@ public class UIManager : MonoBehaviour
         {
             references.GameOverScoreText.text = endScore.ToString("F2") + "%";
             references.GameOverScoreShadowText.text = endScore.ToString("F2") + "%";
-            references.GameOverBestScoreText.text ="" + GameManager.instance.BestScore.ToString("F2") + "%";
+            references.GameOverBestScoreText.text = GameManager.instance.BestScore.ToString("F2") + "%";
             references.GameOverScoreBar.fillAmount = endScore / 100;
             references.GameOverScoreBarShadow.fillAmount = endScore / 100;
         }
