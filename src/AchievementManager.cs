@@ -33,8 +33,8 @@ public class AchievementManager : MonoBehaviour {
         {
             // Achievements are child instances of this object, so their OnEnable registers
             // listeners during this loop.
-            Achievement instantiatedGo = Instantiate(references.achievementPrefabs[i], this.transform);
-            achievements.Add(instantiatedGo);
+            Achievement instantiatedAchievement = Instantiate(references.achievementPrefabs[i], this.transform);
+            achievements.Add(instantiatedAchievement);
         }
     }
 

@@ -872,13 +872,13 @@ public class Zone : MonoBehaviour
         
         for (var i = 1; i < cuttingPoints.Count; ++i)
         {
-            var collider = Physics2D.Linecast(cuttingPoints[i - 1], cuttingPoints[i], layerMask);
-            if (collider.collider != null)
+            var hit = Physics2D.Linecast(cuttingPoints[i - 1], cuttingPoints[i], layerMask);
+            if (hit.collider != null)
             {
                 Vector2 point;
                 if (isInside)
                 {
-                    point = collider.point;         
+                    point = hit.point;         
                 }
                 else
                 {
@@ -894,7 +894,7 @@ public class Zone : MonoBehaviour
                 if(cutterPointsSegment.Count > 0)
                 {
                     var lastColliderHit = Physics2D.Linecast(cuttingPoints[i - 2], cuttingPoints[i - 1], layerMask);
-                    if (collider.collider != null)
+                    if (hit.collider != null)
                     {
                         cutterPointsSegment[cutterPointsSegment.Count-1] = lastColliderHit.point;  
                     }
